@@ -165,8 +165,7 @@ public class PlayerManager : MonoBehaviour, IDestructibleObjects
 
         if (gameMode == 2)
         {
-            // Slots are indexed Girl=0, Woman=1, Man=2, Expert=3 by InSmoking, not in BloodType
-            // order.
+            // Slots are indexed Girl=0, Woman=1, Man=2, Expert=3 by InSmoking, in BloodType order.
             staSmokingTime = new float[4] {0f,0f,0f,0f};
 
             heartRate = 0;
