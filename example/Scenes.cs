@@ -5,6 +5,8 @@ public static class Scenes
 {
     public static void Register()
     {
-        Engine.RegisterScene("MainMenu", () => new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>());
+        Engine.RegisterScene("MainMenu", MainMenuScene.Build);
+        Engine.RegisterScene("GameMode1", () => GameScene.Build(1));
+        Engine.RegisterScene("GameMode2", () => GameScene.Build(2));
     }
 }
