@@ -30,7 +30,7 @@ public class AndroidTool : MonoBehaviour
     private AndroidJavaObject jo;
     static string objName = "AndroidObj";
     static string gameVideo1 = "GameVideo1";
-    static string gameVideo2 = "ChaPing";//没用
+    static string gameVideo2 = "ChaPing";
     Dictionary<int, Delegate> actions;
 
     string evaluating = "EVALUATING";
@@ -73,6 +73,7 @@ public class AndroidTool : MonoBehaviour
     public void Ad2Func()
     {
         //调取插屏广告的方法
+        jo.Call(gameVideo2);
     }
 
     // 客服

@@ -81,9 +81,9 @@ public class GamePlayUI : MonoBehaviour
             lastSmokingWomanCount = PlayerManager.instance.smokingWomanCount;
             lastSmokingManCount = PlayerManager.instance.smokingManCount;
             lastSmokingGirlCount = PlayerManager.instance.smokingGirlCount;
-            beckoningItme[0].transform.GetChild(0).GetComponent<Text>().text = lastSmokingWomanCount.ToString();
-            beckoningItme[1].transform.GetChild(0).GetComponent<Text>().text = lastSmokingManCount.ToString();
-            beckoningItme[2].transform.GetChild(0).GetComponent<Text>().text = lastSmokingGirlCount.ToString();
+            beckoningItme[0].transform.GetChild(0).GetComponent<Text>().text = lastSmokingGirlCount.ToString();
+            beckoningItme[1].transform.GetChild(0).GetComponent<Text>().text = lastSmokingWomanCount.ToString();
+            beckoningItme[2].transform.GetChild(0).GetComponent<Text>().text = lastSmokingManCount.ToString();
             lastHeartRateValue = PlayerManager.instance.heartRate;
         }
         showTimerButton.onClick.AddListener(ShowTimer);
@@ -132,23 +132,20 @@ public class GamePlayUI : MonoBehaviour
             // Flight input is ignored while the PlayerController is disabled.
             if (PlayerManager.instance.GetComponent<PlayerController>().enabled)
             {
-                if (flyUpButton.GetComponent<OnButtonPressed>().isDown)
+                bool flyUp = flyUpButton.GetComponent<OnButtonPressed>().isDown;
+                bool flyDown = flyDownButton.GetComponent<OnButtonPressed>().isDown;
+                if (flyUp)
                 {
                     PlayerController.instance.FlyUp();
                 }
-                else
-                {
-                    // Both branches can call FlyStop, so holding only one fly button still stops
-                    // the other direction; holding both means FlyStop follows FlyUp in the same
-                    // frame.
-                    PlayerController.instance.FlyStop();
-                }
 
-                if (flyDownButton.GetComponent<OnButtonPressed>().isDown)
+                if (flyDown)
                 {
                     PlayerController.instance.FlyDown();
                 }
-                else
+
+                // FlyStop only when neither fly button is held.
+                if (!flyUp && !flyDown)
                 {
                     PlayerController.instance.FlyStop();
                 }
@@ -319,8 +316,6 @@ public class GamePlayUI : MonoBehaviour
         if (smokingGirlCount > lastSmokingGirlCount)
         {
             lastSmokingGirlCount = smokingGirlCount;
-            // Index 0 shows the girl count here but was seeded with the woman count in Start, and
-            // index 1 the other way round.
             beckoningItme[0].transform.GetChild(0).GetComponent<Text>().text = smokingGirlCount.ToString();
             beckoningItme[0].Play("Show", 0, 0);
         }

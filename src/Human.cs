@@ -100,7 +100,7 @@ public class Human : ScriptableObject
             {
                 transform.GetChild(0).gameObject.SetActive(false);
                 transform.GetChild(1).gameObject.SetActive(true);
-                animator = transform.GetChild(0).gameObject.GetComponent<Animator>();
+                animator = transform.GetChild(1).gameObject.GetComponent<Animator>();
             }
             
             animator.Play("Dead");

@@ -279,26 +279,6 @@ public class Man : MonoBehaviour, IHuman, IDestructibleObjects
                 weapon = null;
             }
         }
-        else
-        {
-            // Any weapon still held while detection is unchanged gets stowed, so a weapon is kept
-            // only on the frame it is drawn.
-            if (weapon != null)
-            {
-                if (useWeaponIndex >= 0)
-                {
-                    bag.SetItem(weapon);
-                    weapon.GetComponent<IHumanWeapon>().use = false;
-                }
-                else
-                {
-                    weapon.GetComponent<Collider>().isTrigger = false;
-                }
-
-                weapon.GetComponent<IHumanWeapon>().use = false;
-                weapon = null;
-            }
-        }
 
         if (!human.findPlayer)
         {

@@ -42,13 +42,11 @@ public class MobileVisionInput : MonoBehaviour
             {
                 if (touchs[0].phase == TouchPhase.Began)
                 {
-                    // Input.mousePosition follows the first touch on mobile, not touch i, so the
-                    // two-finger branch still reads the first finger's position.
-                    lastPos = Input.mousePosition;
+                    lastPos = touchs[0].position;
                 }
                 else if (touchs[0].phase == TouchPhase.Moved)
                 {
-                    MoveVision();
+                    MoveVision(touchs[0].position);
                 }
             }
         }
@@ -62,7 +60,7 @@ public class MobileVisionInput : MonoBehaviour
                 {
                     if (touchs[i].phase == TouchPhase.Began)
                     {
-                        lastPos = Input.mousePosition;
+                        lastPos = touchs[i].position;
                         lastHitId = i;
                     }
                     else if (touchs[i].phase == TouchPhase.Moved)
@@ -71,7 +69,7 @@ public class MobileVisionInput : MonoBehaviour
                         // second touch that starts over UI can't rotate it.
                         if (lastHitId == i)
                         {
-                            MoveVision();
+                            MoveVision(touchs[i].position);
                         }
                     }
                 }
@@ -81,9 +79,11 @@ public class MobileVisionInput : MonoBehaviour
 
     }
 
-    void MoveVision()
+    /// <summary>
+    /// Steps the camera by the dragged touch's own position.
+    /// </summary>
+    void MoveVision(Vector3 touchPos)
     {
-        Vector3 touchPos = Input.mousePosition;
         float xVal = Mathf.Abs(touchPos.x - lastPos.x);
         float yVal = Mathf.Abs(touchPos.y - lastPos.y);
         // Only the dominant axis moves per frame. For a drag of (5, 2), X moves by xSpeed and Y
