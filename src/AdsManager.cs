@@ -16,7 +16,7 @@ public class AdsManager : MonoBehaviour {
 
         // Hides the locks again from the PlayerPrefs flags that WatchVideoAdGetPropCallBack
         // writes, so an unlock outlasts the scene.
-        if (GameModeState.gameMode == 1&&PlayerPrefs.GetInt("UnlockRestoyButton",0)==1)
+        if (GameModeState.gameMode == 1&&GamePlayUIManager.instance != null&&PlayerPrefs.GetInt("UnlockRestoyButton",0)==1)
         {
             
                 GamePlayUIManager.instance.gamePlayUI.GetComponent<GamePlayUI>().lockRestoyButton.gameObject.SetActive(false);

@@ -37,7 +37,6 @@ public class AndroidTool : MonoBehaviour
 
     void Start()
     {
-        PlayerPrefs.DeleteAll();
     }
     void Awake()
     {

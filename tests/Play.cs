@@ -12,6 +12,7 @@ public abstract class Play : IDisposable
         Engine.Reset();
         PlayerPrefs.DeleteAll();
         Scenes.Register();
+        Player.Reset();
     }
 
     public void Dispose() => Engine.Reset();

@@ -115,7 +115,7 @@ namespace UnityEngine
             {
                 if (!g || !g.activeInHierarchy) continue;
                 foreach (var c in g.components.ToArray())
-                    if (c is Behaviour b && b.enabled && b.awoken && !b.destroyed && g.activeInHierarchy) yield return b;
+                    if (c is Behaviour b && b.enabled && b.started && !b.destroyed && g.activeInHierarchy) yield return b;
             }
         }
 

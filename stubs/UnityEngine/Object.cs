@@ -59,7 +59,12 @@ namespace UnityEngine
             Engine.objects.Where(g => g && g.activeInHierarchy).SelectMany(g => g.components).OfType<T>()
                 .Where(c => !(c is Behaviour b) || b.enabled).ToArray();
 
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
+        internal Object ShallowCopy()
+        {
+            var copy = (Object)MemberwiseClone();
+            copy.id = nextId++;
+            return copy;
+        }
     }
 
     public sealed class GameObject : Object
