@@ -17,7 +17,7 @@ public class AdjustTimeScale : MonoBehaviour
     {
         if (Input.GetAxis("Mouse ScrollWheel") > 0)
         {
-            // Up steps stop at 1; the 0.2 check keeps the scale at about 0.1 or above.
+            // Up steps stop at 1; the 0.15 check keeps the scale at about 0.1 or above.
             if (Time.timeScale < 1.0f)
                 Time.timeScale += 0.1f;
             // Physics steps keep the same real-time rate: at 0.5, fixedDeltaTime is 0.01.
@@ -29,7 +29,7 @@ public class AdjustTimeScale : MonoBehaviour
         }
         else if(Input.GetAxis("Mouse ScrollWheel") < 0)
         {
-            if(Time.timeScale >= 0.2f)
+            if(Time.timeScale >= 0.15f)
                 Time.timeScale -= 0.1f;
             Time.fixedDeltaTime = 0.02f * Time.timeScale;
             if(textMesh != null)

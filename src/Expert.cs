@@ -98,6 +98,7 @@ public class Expert : MonoBehaviour,IHuman,IDestructibleObjects
                         if(human.GoUp(new Transform[] { GameManager.instance.goOutHousePath }))
                         {
                             goOutHouse = true;
+                            human.SetMeshAIPath(new Transform[] { GameManager.instance.goOutHousePath });
                             human.meshAI.ExecutionPath(0);
                         }                       
                         return;

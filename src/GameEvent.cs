@@ -71,5 +71,6 @@ public static class GameEvent
     {
         events = null;
         lastEvents = null;
+        count = 0;
     }
 }

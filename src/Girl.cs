@@ -112,6 +112,7 @@ public class Girl : MonoBehaviour, IHuman, IDestructibleObjects
                         if (human.GoUp(new Transform[] { GameManager.instance.goOutHousePath }))
                         {
                             goOutHouse = true;
+                            human.SetMeshAIPath(new Transform[] { GameManager.instance.goOutHousePath });
                             human.meshAI.ExecutionPath(0);
                         }
                         return;

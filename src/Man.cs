@@ -132,6 +132,7 @@ public class Man : MonoBehaviour, IHuman, IDestructibleObjects
                         if ((GameManager.instance.player.transform.position - transform.position).magnitude <= 3f)
                         {
                             goOutHouse = true;
+                            human.SetMeshAIPath(new Transform[] { GameManager.instance.goOutHousePath });
                             return;
                         }
                     }
@@ -203,9 +204,9 @@ public class Man : MonoBehaviour, IHuman, IDestructibleObjects
             human.findPlayer = false;
         }
 
-        // Weapons change only on the frame detection flips: drawn when the player is found, stowed
-        // when lost.
-        if (human.lastFindPlayer != human.findPlayer)
+        // Weapons change on the frame detection flips: drawn when the player is found, stowed when
+        // lost; detection that anger or rage turned on after this check is armed on the next frame.
+        if (human.lastFindPlayer != human.findPlayer || (human.findPlayer && weapon == null))
         {
             if (human.findPlayer && weapon == null)
             {
@@ -353,7 +354,8 @@ public class Man : MonoBehaviour, IHuman, IDestructibleObjects
     /// </summary>
     public void SleepFindPlayer()
     {
-        weapon = sleepHandWeapon;
+        // A local: the weapon drawn by day is not the sleeping hand, so the next day draws from the bag again.
+        var weapon = sleepHandWeapon;
 
         if(GameManager.instance.player.GetComponent<PlayerManager>().beFind)
         {

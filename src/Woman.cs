@@ -129,6 +129,7 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
                             {
                                 
                                 goOutHouse = true;
+                                human.SetMeshAIPath(new Transform[] { GameManager.instance.goOutHousePath });
                                 human.meshAI.ExecutionPath(0);
                             }
                             return;
@@ -173,8 +174,9 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
 
         if (anger)//模式1：生氣狀態
         {
-            // Weapons are equipped or stowed only on the frame findPlayer changes.
-            if (human.lastFindPlayer != human.findPlayer)
+            // Weapons are equipped or stowed on the frame findPlayer changes; a sighting that turned
+            // findPlayer on below is armed on the next frame.
+            if (human.lastFindPlayer != human.findPlayer || (human.findPlayer && weapon == null))
             {
                 if (human.findPlayer && weapon == null)
                 {   
@@ -545,7 +547,8 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
     /// </summary>
     public void SleepFindPlayer()
     {
-        weapon = sleepHandWeapon;
+        // A local: the weapon drawn by day is not the sleeping hand, so the next day draws from the bag again.
+        var weapon = sleepHandWeapon;
         if(GameManager.instance.player.GetComponent<PlayerManager>().beFind == true)
         {
             // After 5 s of continuous detection, Fill is called every frame.

@@ -64,6 +64,7 @@ namespace UnityEngine
             }
             state = stateName;
             normalized = normalizedTime;
+            playback = false;   // a played state runs again after StartPlayback froze the animator
         }
         public void CrossFade(string stateName, float duration) => Play(stateName, 0, 0);
 

@@ -297,6 +297,8 @@ namespace UnityEngine
         public const int AllLayers = ~0;
         /// <summary>How far apart two solid colliders may be and still touch (resting contact).</summary>
         const float Tolerance = 0.02f;
+        /// <summary>The surfaces' friction (the engine's default material's).</summary>
+        const float Friction = 0.6f;
         static readonly Dictionary<(Collider, Collider, bool), bool> touching = new Dictionary<(Collider, Collider, bool), bool>();
 
         internal static void Reset() => touching.Clear();
@@ -391,7 +393,14 @@ namespace UnityEngine
                         rb.transform.position += n * (share ? depth / 2 : depth);
                         if (share) orb.transform.position -= n * (depth / 2);
                         float into = Vector3.Dot(rb.velocity, n);
-                        if (into < 0) rb.velocity -= n * into;
+                        if (into < 0)
+                        {
+                            rb.velocity -= n * into;
+                            // friction: the sliding speed loses up to Friction times the speed stopped against the surface
+                            var slide = rb.velocity - n * Vector3.Dot(rb.velocity, n);
+                            float cut = -into * Friction;
+                            rb.velocity -= slide.magnitude <= cut ? slide : slide.normalized * cut;
+                        }
                     }
             }
 
