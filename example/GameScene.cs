@@ -38,13 +38,13 @@ public static partial class GameScene
         // still see the controller off, as its Start has not run yet.
         var player = mode == 1 ? Cockroach() : Mosquito();
         var ads = new GameObject("AdsManager").AddComponent<AdsManager>();
-        var hud = Hud(mode, ads);
+        Hud(mode, ads);
         var gm = new GameObject("GameManager").AddComponent<GameManager>();
         gm.hour = 8;
         gm.player = player.gameObject;
         House(gm);
         Weapons();
-        Household(gm, mode);
+        Household(gm);
 
         var tip = new GameObject("newPlayerTip");
         var guide = tip.AddComponent<NewPlayerTips>();
@@ -56,7 +56,7 @@ public static partial class GameScene
         else
         {
             guide.target = Point("Bedroom", null, new Vector3(4.2f, 0, 0.5f));
-            Mode2Things(gm, hud, ads);
+            gm.expert = Expert();
         }
     }
 
@@ -150,7 +150,7 @@ public static partial class GameScene
         return weapon;
     }
 
-    static void Household(GameManager gm, int mode)
+    static void Household(GameManager gm)
     {
         var parentsBed = new Vector3(5.2f, 0.5f, -0.9f);
         var man = Human<Man>("Man", new Vector3(1.5f, 0, -0.6f), BloodType.Man, 0.5f, -0.75f);
@@ -384,7 +384,7 @@ public static partial class GameScene
         spiderPre.AddComponent<Animator>().runtimeAnimatorController = CreatureClips();
         spiderPre.AddComponent<LookAtIK>();
         spiderPre.AddComponent<AudioSource>();
-        var spider = Live(spiderPre, "Spider", new Vector3(0.45f, 0.005f, 1.25f));
+        var spider = Live(spiderPre, "Spider", new Vector3(-0.4f, 0.005f, 1.3f));
 
         var mousePre = Prefab("Mouse");
         mousePre.tag = "Biology";
@@ -450,7 +450,7 @@ public static partial class GameScene
 
     // ---- the HUD and its panels ----
 
-    static GamePlayUI Hud(int mode, AdsManager ads)
+    static void Hud(int mode, AdsManager ads)
     {
         var canvas = new GameObject("GamePlayUIManager", typeof(RectTransform));
         canvas.AddComponent<Canvas>();
@@ -495,15 +495,17 @@ public static partial class GameScene
         var pause = ui.gamePauseUI = UI("gamePauseUI", canvas, false);
         var pauseUI = pause.AddComponent<GamePauseUI>();
         Clips(pause, "UIPauseButton", ("UIPauseButton", 0.5f, null));
-        pauseUI.resumeButton = Button("resumeButton", pause);
-        pauseUI.saveGameButton = Button("saveGameButton", pause);
-        pauseUI.mainMenuButton = Button("mainMenuButton", pause);
+        pauseUI.resumeButton = Button("resumeButton", pause, "Resume");
+        pauseUI.saveGameButton = Button("saveGameButton", pause, "Save");
+        pauseUI.mainMenuButton = Button("mainMenuButton", pause, "Main menu");
         pauseUI.tipsAsset = Assets.Tips;
 
         ui.gameWinUI = UI("gameWinUI", canvas, false);
-        Button("GameWinContinue", ui.gameWinUI).onClick.AddListener(ui.GameWinContinue);
+        Label("gameWinText", ui.gameWinUI, "You win!");
+        Button("GameWinContinue", ui.gameWinUI, "Continue").onClick.AddListener(ui.GameWinContinue);
         ui.gameLoseUI = UI("gameLoseUI", canvas, false);
-        Button("GameLoseContinue", ui.gameLoseUI).onClick.AddListener(ui.GameLoseContinue);
+        Label("gameLoseText", ui.gameLoseUI, "You lose");
+        Button("GameLoseContinue", ui.gameLoseUI, "Continue").onClick.AddListener(ui.GameLoseContinue);
 
         // The loading screen back to the menu, as the menu's: its tips, the wait and loadOk to confirm.
         var load = ui.loadSceneUI = UI("loadSceneUI", canvas, false);
@@ -511,14 +513,13 @@ public static partial class GameScene
         loadUI.tipsText = Label("tipsText", load, "");
         loadUI.asset = Assets.Tips[mode - 1];
         var async = load.AddComponent<AsyncLoadScene>();
-        var ok = Button("loadOk", load);
+        var ok = Button("loadOk", load, "Tap to continue");
         ok.onClick.AddListener(async.Confirm);
         Set(async, "loading", Label("loading", load, "Loading...").gameObject);
         Set(async, "loadOk", ok.gameObject);
         Set(async, "delayTime", 2f);
 
         if (mode == 2) ui.upLevelUI = UpLevelPanel(canvas, ads);
-        return hud;
     }
 
     /// <summary>An Animator playing first the given state; each clip (name, length, state it hands back to).</summary>
@@ -578,10 +579,11 @@ public static partial class GameScene
         return go;
     }
 
-    static Button Button(string name, GameObject parent)
+    static Button Button(string name, GameObject parent, string label = null)
     {
         var go = UI(name, parent);
         go.AddComponent<Image>();
+        if (label != null) Label(name + "Text", go, label);
         return go.AddComponent<Button>();
     }
 

@@ -25,7 +25,7 @@ public static partial class GameScene
     }
 
     /// <summary>The expert, out of the house (inactive) until GameManager calls it in; its weapon is the hand.</summary>
-    static void Mode2Things(GameManager gm, GamePlayUI hud, AdsManager ads)
+    static GameObject Expert()
     {
         var expert = Human<Expert>("Expert", new Vector3(0, 0, -3.5f), BloodType.Expert, 0.5f, -0.75f);
         expert.role.human = HumanData("ExpertData");
@@ -33,7 +33,7 @@ public static partial class GameScene
         expert.role.weapon = expert.hand;
         expert.hand.GetComponent<Collider>().isTrigger = true;
         expert.role.gameObject.SetActive(false);
-        gm.expert = expert.role.gameObject;
+        return expert.role.gameObject;
     }
 
     static void Mode2Hud(GamePlayUI hud, GameObject play)

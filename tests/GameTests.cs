@@ -13,7 +13,7 @@ public abstract class GameTest : Play
     protected static GameObject Man => Game.man;
     protected static string Tip => Hud.tipsText.text;
     /// <summary>The dice of the household's rounds, the same each run.</summary>
-    public static int Seed = 7;
+    protected const int Seed = 7;
 
     /// <summary>Opens GameMode1 or 2; a returning player (the default) has played the mode before and gets no tips.</summary>
     protected static void Open(int mode, bool firstPlay = false)

@@ -57,12 +57,11 @@ public class Mode1Tests : GameTest
 
         CrawlTo(Find("Cake").transform, 0.02f);
         Player.Hold("eatButton");
-        Assert.True(WaitFor(() => Me.toxicEffectPre.activeSelf, 5));   // poisoned: 2 hp and 1 of max a second
-        int hp = Me.hp, max = Me.maxHp;
-        Player.Wait(1);
-        Assert.Equal((hp - 2, max - 1), (Me.hp, Me.maxHp));
-        Assert.True(Me.toxicEffectPre.activeSelf);
+        Assert.True(WaitFor(() => Me.toxicEffectPre.activeSelf, 5));   // poisoned at the first half
         Player.Release("eatButton");
+        int hp = Me.hp, max = Me.maxHp;
+        Player.Wait(2.5f);
+        Assert.Equal((hp - 4, max - 2), (Me.hp, Me.maxHp));   // 2 hp and 1 of max each second
     }
 
     [Fact]
