@@ -571,7 +571,7 @@ public static partial class GameScene
         return go;
     }
 
-    static GameObject UI(string name, GameObject parent, bool active = true)
+    internal static GameObject UI(string name, GameObject parent, bool active = true)
     {
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent.transform, false);
@@ -579,7 +579,7 @@ public static partial class GameScene
         return go;
     }
 
-    static Button Button(string name, GameObject parent, string label = null)
+    internal static Button Button(string name, GameObject parent, string label = null)
     {
         var go = UI(name, parent);
         go.AddComponent<Image>();
@@ -587,7 +587,7 @@ public static partial class GameScene
         return go.AddComponent<Button>();
     }
 
-    static Text Label(string name, GameObject parent, string text)
+    internal static Text Label(string name, GameObject parent, string text)
     {
         var label = UI(name, parent).AddComponent<Text>();
         label.text = text;
@@ -595,7 +595,7 @@ public static partial class GameScene
     }
 
     /// <summary>A private [SerializeField] field, as the scene file sets it.</summary>
-    static void Set(object target, string field, object value)
+    internal static void Set(object target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
         {

@@ -1,7 +1,7 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static GameScene;
 
 /// <summary>The MainMenu scene: the menu's objects made from the project's classes and wired as the scene file wires them.</summary>
 public static class MainMenuScene
@@ -74,31 +74,4 @@ public static class MainMenuScene
         ads.showAdButton = new[] { back };
         ads.showAdOnActivation = new[] { select };
     }
-
-    static GameObject UI(string name, GameObject parent, bool active = true)
-    {
-        var go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent.transform, false);
-        go.SetActive(active);
-        return go;
-    }
-
-    static Button Button(string name, GameObject parent, string label)
-    {
-        var go = UI(name, parent);
-        go.AddComponent<Image>();
-        if (label != null) Label(name + "Text", go, label);
-        return go.AddComponent<Button>();
-    }
-
-    static Text Label(string name, GameObject parent, string text)
-    {
-        var t = UI(name, parent).AddComponent<Text>();
-        t.text = text;
-        return t;
-    }
-
-    /// <summary>A private [SerializeField] field, as the scene file sets it.</summary>
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 }
