@@ -31,6 +31,13 @@ public abstract class GameTest : Play
     protected static void CrawlTo(Transform target, float within, float seconds = 10) =>
         Stalk(() => target.position, within, () => Near(target.position, within), seconds);
 
+    /// <summary>Holds the joystick at stick.</summary>
+    protected static void Stick(Vector2 stick)
+    {
+        Player.Axis("Horizontal", stick.x);
+        Player.Axis("Vertical", stick.y);
+    }
+
     /// <summary>Keeps the head within the distance of a (moving) spot, crawling after it, until done holds or time is up.</summary>
     protected static bool Stalk(System.Func<Vector3> spot, float within, System.Func<bool> done, float seconds)
     {
@@ -40,12 +47,10 @@ public abstract class GameTest : Play
             if (done()) return true;
             var way = me.InverseTransformDirection(spot() - me.position);
             var stick = Near(spot(), within) ? Vector2.zero : new Vector2(way.x, way.z).normalized;
-            Player.Axis("Horizontal", stick.x);
-            Player.Axis("Vertical", stick.y);
+            Stick(stick);
             return false;
         }, seconds);
-        Player.Axis("Horizontal", 0);
-        Player.Axis("Vertical", 0);
+        Stick(Vector2.zero);
         Player.Wait(0.1f);
         return ok;
     }

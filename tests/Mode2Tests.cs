@@ -25,12 +25,10 @@ public class Mode2Tests : GameTest
             var way = spot() - Me.transform.position;
             var ahead = Vector3.Scale(cam.forward, new Vector3(1, 0, 1)).normalized;
             var stick = new Vector2(Vector3.Dot(way, cam.right), Vector3.Dot(way, ahead)).normalized;
-            Player.Axis("Horizontal", stick.x);
-            Player.Axis("Vertical", stick.y);
+            Stick(stick);
             return false;
         }, seconds);
-        Player.Axis("Horizontal", 0);
-        Player.Axis("Vertical", 0);
+        Stick(Vector2.zero);
         return ok;
     }
 
