@@ -115,7 +115,10 @@ public static class Player
                 case "tap": return Tap(arg) ? null : $"no active UI object named '{arg}'";
                 case "hold": return Hold(arg) ? null : $"no active UI object named '{arg}'";
                 case "release": return Release(arg) ? null : $"'{arg}' is not held";
-                case "axis": Axis(p[1], F(2)); return null;
+                case "axis":   // the name may have two words ("Mouse ScrollWheel"); the value is the last word
+                    float value = F(Math.Max(2, p.Length - 1));
+                    Axis(string.Join(" ", p, 1, p.Length - 2), value);
+                    return null;
                 case "drag": Drag(F(1), F(2)); return null;
                 case "wait": Wait(F(1)); return null;
                 case "show": foreach (var s in Show()) Console.WriteLine(s); return null;

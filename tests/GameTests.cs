@@ -252,17 +252,9 @@ public class GameTests : GameTest
     [Fact]
     public void Job14_TheHouseholdDeadWinsAndDeathLosesBothBackToTheMenu()
     {
-        Open(1);
-        Me.attack = 100;                                      // a cockroach grown strong
-        Me.maxHp = Me.hp = 500;
-        foreach (var human in new[] { Game.girl, Game.woman, Game.man })
-            Assert.True(Beat(human.transform, 0.12f, () => human.GetComponent<IDestructibleObjects>().hp <= 0, 30));
-        Assert.True(WaitFor(() => Shown("gameWinUI"), 1));
-        Assert.False(Shown("gamePlayUI"));
-        Player.Tap("GameWinContinue");
-        Confirm();
-
-        Open(1);
+        // Death on a first play, before the guide's target: GameManager's errors are logged and play goes on.
+        Open(1, firstPlay: true);
+        Assert.True(WaitFor(() => Me.GetComponent<PlayerController>().enabled, 10));
         CrawlTo(GameObject.Find("Cake").transform, 0.02f);
         Player.Hold("eatButton");
         Assert.True(WaitFor(() => Me.hp <= 0, 15));          // poisoned to death
@@ -272,6 +264,16 @@ public class GameTests : GameTest
         Assert.False(Shown("gameLoseUI"));                    // the death plays first
         Assert.True(WaitFor(() => Shown("gameLoseUI"), 2));
         Player.Tap("GameLoseContinue");
+        Confirm();
+
+        Open(1);
+        Me.attack = 100;                                      // a cockroach grown strong
+        Me.maxHp = Me.hp = 500;
+        foreach (var human in new[] { Game.girl, Game.woman, Game.man })
+            Assert.True(Beat(human.transform, 0.12f, () => human.GetComponent<IDestructibleObjects>().hp <= 0, 30));
+        Assert.True(WaitFor(() => Shown("gameWinUI"), 1));
+        Assert.False(Shown("gamePlayUI"));
+        Player.Tap("GameWinContinue");
         Confirm();
     }
 

@@ -57,11 +57,14 @@ public class RuleTests : GameTest
         AndroidTool.AdCallBack pay = () => paid++;
         var tool = AndroidTool.single;
         var activity = GameObject.Find("AndroidObj");
-        Assert.Throws<Exception>(() => activity.SendMessage("AdSuccessCallBack", "1"));
+        bool Refused() => Logged(() => activity.SendMessage("AdSuccessCallBack", "1"))
+            .SequenceEqual(new[] { "Exception: 此委托没有数据AllVideo (at AndroidTool.AdSuccessCallBack)" });   // logged, no reward
+        Assert.True(Refused());
 
         tool.CallAdEvent(AndroidToolEnum.AllVideo, pay);
         tool.RemoveEvent(AndroidToolEnum.AllVideo, pay);
-        Assert.Throws<Exception>(() => activity.SendMessage("AdSuccessCallBack", "1"));
+        Assert.True(Refused());
+        Assert.Equal(0, paid);
 
         tool.CallAdEvent(AndroidToolEnum.AllVideo, pay);
         tool.CallAdEvent(AndroidToolEnum.AllVideo, pay);   // replaces, does not add

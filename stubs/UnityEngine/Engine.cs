@@ -29,8 +29,8 @@ namespace UnityEngine
         /// <summary>Loads a registered scene now: everything not kept by DontDestroyOnLoad goes, then the builder runs.</summary>
         public static void LoadScene(string name)
         {
-            if (!scenes.TryGetValue(name, out var build)) { Debug.LogError($"Scene '{name}' couldn't be loaded because it is not registered."); return; }
             pendingScene = null;
+            if (!scenes.TryGetValue(name, out var build)) { Debug.LogError($"Scene '{name}' couldn't be loaded because it is not registered."); return; }
             foreach (var g in objects.ToArray())
                 if (g && g.transform.parent == null && !g.keptOnLoad) DestroyNow(g);
             objects.RemoveAll(g => g.destroyed);
@@ -314,7 +314,10 @@ namespace UnityEngine
             while (stack.Count > 0)
             {
                 var top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); break; }   // the engine logs it and ends the coroutine
+                if (!more) { stack.Pop(); continue; }
                 var y = top.Current;
                 switch (y)
                 {

@@ -308,8 +308,9 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
+                // As the engine does: the script's exception is logged and the frame goes on.
+                Debug.LogException(e.InnerException);
+                return true;
             }
             if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
             return true;

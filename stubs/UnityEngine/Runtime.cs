@@ -39,7 +39,9 @@ namespace UnityEngine
         public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Log(message);
         public static void LogError(object message) => Log(message);
-        public static void LogException(Exception e) => Log(e);
+        /// <summary>One line: the type, the message and the method that threw.</summary>
+        public static void LogException(Exception e) =>
+            Log($"{e.GetType().Name}: {e.Message} (at {e.TargetSite?.DeclaringType?.Name}.{e.TargetSite?.Name})");
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }

@@ -88,7 +88,11 @@ namespace UnityEngine.EventSystems
             {
                 var handlers = t.gameObject.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
                 if (handlers.Length == 0) continue;
-                foreach (var h in handlers) call(h, data);
+                foreach (var h in handlers)
+                {
+                    try { call(h, data); }
+                    catch (Exception e) { Debug.LogException(e); }   // logged, as the engine's event system does
+                }
                 return;
             }
         }
