@@ -7,10 +7,13 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class GameScene
 {
-    /// <summary>The mosquito, a centimetre long, flying in the hall by the woman; its forms in FBX order.</summary>
+    /// <summary>
+    /// The mosquito, a centimetre long, flying in the kitchen's doorway, more than 3 m from the household's routes, so
+    /// that a first play's guide leads it to the bedroom; its forms in FBX order.
+    /// </summary>
     static PlayerManager Mosquito()
     {
-        var pm = Player(new Vector3(-1.2f, 1, -0.6f), 0.01f, "Mosquito0", "Mosquito1", "Mosquito2", "Mosquito3", "Mosquito4");
+        var pm = Player(new Vector3(0, 1, 3.5f), 0.01f, "Mosquito0", "Mosquito1", "Mosquito2", "Mosquito3", "Mosquito4");
         pm.GetComponent<Rigidbody>().useGravity = false;
         pm.hp = pm.maxHp = 100;
         pm.smokingTime = 30;

@@ -8,15 +8,11 @@ public static class MainMenuScene
 {
     public static void Build()
     {
-        // The AudioManager's object is kept across loads by DontDestroyObject, and AudioManager.Awake takes over
-        // the instance with no duplicate check: coming back to the menu keeps the one already there (and its switches).
-        var audio = AudioManager.instance;
-        if (audio == null)
-        {
-            var keep = new GameObject("AudioManager");
-            audio = keep.AddComponent<AudioManager>();
-            keep.AddComponent<DontDestroyObject>();
-        }
+        // The scene holds its AudioManager, kept across loads by DontDestroyObject; each menu load brings a new one,
+        // whose Awake takes over the instance with both switches on.
+        var keep = new GameObject("AudioManager");
+        keep.AddComponent<AudioManager>();
+        keep.AddComponent<DontDestroyObject>();
         new GameObject("EventSystem").AddComponent<EventSystem>();
         var cam = new GameObject("Main Camera") { tag = "MainCamera" };
         cam.AddComponent<Camera>();
@@ -35,8 +31,8 @@ public static class MainMenuScene
         menu.musicClickButton = Button("musicClickButton", main, null);
         menu.soundImg = new[] { Sprite.Blank("SoundOff"), Sprite.Blank("SoundOn") };
         menu.musicImg = new[] { Sprite.Blank("MusicOff"), Sprite.Blank("MusicOn") };
-        menu.soundClickButton.image.sprite = menu.soundImg[audio.sound];
-        menu.musicClickButton.image.sprite = menu.musicImg[audio.music];
+        menu.soundClickButton.image.sprite = menu.soundImg[1];   // saved with the "on" sprites
+        menu.musicClickButton.image.sprite = menu.musicImg[1];
         Button("MoreInfo", main, "More").gameObject.AddComponent<MoreInfo>();
 
         // The mode select, with the mode 2 lock drawn over its button and the confirm panel for a saved game.

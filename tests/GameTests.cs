@@ -55,6 +55,26 @@ public abstract class GameTest : Play
         return ok;
     }
 
+    /// <summary>
+    /// Steers the joystick, which moves the mosquito relative to the camera, toward a (moving) spot until done holds
+    /// or time is up (Stalk steers in the cockroach's own frame).
+    /// </summary>
+    protected static bool FlyTo(System.Func<Vector3> spot, System.Func<bool> done, float seconds)
+    {
+        bool ok = WaitFor(() =>
+        {
+            if (done()) return true;
+            var cam = Camera.main.transform;
+            var way = spot() - Me.transform.position;
+            var ahead = Vector3.Scale(cam.forward, new Vector3(1, 0, 1)).normalized;
+            var stick = new Vector2(Vector3.Dot(way, cam.right), Vector3.Dot(way, ahead)).normalized;
+            Stick(stick);
+            return false;
+        }, seconds);
+        Stick(Vector2.zero);
+        return ok;
+    }
+
     /// <summary>Crawls up to target and taps attackButton about once a second while standing there, until done.</summary>
     protected static bool Beat(Transform target, float within, System.Func<bool> done, float seconds = 15) =>
         Stalk(() => target.position, within, () =>
@@ -135,20 +155,27 @@ public class GameTests : GameTest
     [Fact]
     public void Job10_FirstPlayShowsTheTipsAndTheGuideLine()
     {
-        Open(1, firstPlay: true);
-        var start = Me.transform.position;
-        var tips = new List<string> { Tip };
-        Player.Axis("Vertical", 1);                           // the joystick does nothing while tips are queued
-        Assert.True(WaitFor(() =>
+        // Opens the mode's first play and holds the joystick, which does nothing while tips are queued, until the
+        // player can move; the tips shown on the way.
+        List<string> TipsUntilFree(int mode)
         {
-            if (tips.Last() != Tip) tips.Add(Tip);
-            return Me.GetComponent<PlayerController>().enabled;
-        }, 10));
-        Player.Axis("Vertical", 0);
-        Assert.Equal(start, Me.transform.position);
-        Assert.Equal(new[] { "你是一只蟑螂。", "你需要击败所有的人类。", "你很饿，先去找点吃的吧。", "跟随红线移动" }, tips);
+            Open(mode, firstPlay: true);
+            var start = Me.transform.position;
+            var shown = new List<string> { Tip };
+            Player.Axis("Vertical", 1);
+            Assert.True(WaitFor(() =>
+            {
+                if (shown.Last() != Tip) shown.Add(Tip);
+                return Me.GetComponent<PlayerController>().enabled;
+            }, 15));
+            Player.Axis("Vertical", 0);
+            Assert.Equal(start, Me.transform.position);
+            return shown;
+        }
+        LineRenderer Guide() => GameObject.Find("newPlayerTip").GetComponent<LineRenderer>();
 
-        var guide = GameObject.Find("newPlayerTip").GetComponent<LineRenderer>();
+        Assert.Equal(new[] { "你是一只蟑螂。", "你需要击败所有的人类。", "你很饿，先去找点吃的吧。", "跟随红线移动" }, TipsUntilFree(1));
+        var guide = Guide();
         var apple = GameObject.Find("Apple").transform;
         Assert.Equal(2, guide.positionCount);
         Assert.Equal(apple.position, guide.GetPosition(1));
@@ -157,6 +184,15 @@ public class GameTests : GameTest
         Assert.Equal(0, guide.positionCount);
         Assert.True(WaitFor(() => Tip == "桌上好像有水果可以吃", 3));
         Assert.True(WaitFor(() => Tip == "爬上去看看", 3));
+
+        // The mosquito starts away from the people; its guide leads to the bedroom and hides once a human is within 3 m.
+        var tips = TipsUntilFree(2);
+        Assert.Equal((7, "根据屏幕标记找到卧室"), (tips.Count, tips.Last()));
+        Assert.Equal(GameObject.Find("Bedroom").transform.position, Guide().GetPosition(1));
+        Assert.True(FlyTo(() => Man.transform.position, () => !Shown("newPlayerTip"), 20));
+        Assert.Contains(new[] { Game.woman, Game.man, Game.girl }, h => (h.transform.position - Me.transform.position).magnitude <= 3);
+        Assert.True(WaitFor(() => Tip == "靠近皮肤或轻薄衣物", 3));
+        Assert.True(WaitFor(() => Tip == "点击最右下角的皮肤开始吸血", 3));
     }
 
     [Fact]

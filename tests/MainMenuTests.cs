@@ -47,10 +47,14 @@ public class MainMenuTests : Play
         Assert.Equal("SoundOn", Sprite("soundClickButton"));
         AudioManager.instance.PlaySound(effects, "Eat");
         Assert.Equal("Eat", effects.lastOneShot.name);
+
+        Player.Tap("soundClickButton");
+        Menu(); // the next menu comes with sound on
+        Assert.Equal((1, "SoundOn"), (AudioManager.instance.sound, Sprite("soundClickButton")));
     }
 
     [Fact]
-    public void Job3_MusicSwitchPausesAndResumesAndKeepsMusicOffInTheNextMenu()
+    public void Job3_MusicSwitchPausesAndResumesAndTheNextMenuComesWithMusicOn()
     {
         Menu();
         Player.Tap("musicClickButton");
@@ -61,10 +65,13 @@ public class MainMenuTests : Play
         Assert.Equal("MusicOn", Sprite("musicClickButton"));
 
         Player.Tap("musicClickButton");
-        Menu(); // back from a game: the same AudioManager, music still off
-        Assert.Single(Engine.AllObjects, g => g.GetComponent<AudioManager>() != null);
-        Assert.False(Music.isPlaying);
-        Assert.Equal("MusicOff", Sprite("musicClickButton"));
+        Menu(); // back from a game: the scene's own AudioManager, music on
+        Assert.Equal(1, AudioManager.instance.music);
+        Assert.Equal("MusicOn", Sprite("musicClickButton"));
+        Assert.True(Music.isPlaying);
+        Player.Tap("musicClickButton");
+        Player.Tap("musicClickButton");
+        Assert.True(Music.isPlaying);
     }
 
     [Fact]

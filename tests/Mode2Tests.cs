@@ -12,26 +12,6 @@ public class Mode2Tests : GameTest
     static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
     static void AdPays() => GameObject.Find("AndroidObj").SendMessage("AdSuccessCallBack", "1");
 
-    /// <summary>
-    /// Steers the joystick, which moves the mosquito relative to the camera, toward a (moving) spot until done holds
-    /// or time is up (Stalk steers in the cockroach's own frame).
-    /// </summary>
-    static bool FlyTo(Func<Vector3> spot, Func<bool> done, float seconds)
-    {
-        bool ok = WaitFor(() =>
-        {
-            if (done()) return true;
-            var cam = Camera.main.transform;
-            var way = spot() - Me.transform.position;
-            var ahead = Vector3.Scale(cam.forward, new Vector3(1, 0, 1)).normalized;
-            var stick = new Vector2(Vector3.Dot(way, cam.right), Vector3.Dot(way, ahead)).normalized;
-            Stick(stick);
-            return false;
-        }, seconds);
-        Stick(Vector2.zero);
-        return ok;
-    }
-
     /// <summary>Flies to the human's skin, clings and sucks, and does it again whenever dropped, until done.</summary>
     static bool Suck(Transform human, Func<bool> done, float seconds) => WaitFor(() =>
     {
@@ -89,7 +69,7 @@ public class Mode2Tests : GameTest
         Assert.Equal(("1", "2", "3"), (Count(0), Count(1), Count(2)));
 
         var man = Man.transform;
-        Assert.True(FlyTo(() => man.position + Vector3.up, () => Me.findHuman, 15));
+        Assert.True(FlyTo(() => man.position + Vector3.up, () => Me.findHuman, 30));   // from the kitchen
         Assert.Equal("Human", Me.findHuman.tag);
         Player.Tap("adsorbentButton");
         Assert.True(Me.inSkin);
@@ -161,6 +141,8 @@ public class Mode2Tests : GameTest
     public void Job28_AtLevel3TheHumansNearWalkOutTheExpertComesOnDay3AndAllGoneWins()
     {
         Open(2);
+        var hall = new Vector3(-1.2f, 1, -0.6f);                // where the woman and the man pass
+        Assert.True(FlyTo(() => hall, () => (hall - Me.transform.position).magnitude < 0.2f, 30));
         foreach (int day in new[] { 2, 3 })
         {
             (Game.day, Game.hour, Game.minute) = (day, 11, 59.5f);
