@@ -24,6 +24,8 @@ public class CameraSlider : MonoBehaviour
     void Start()
     {
         targetAngles = transform.eulerAngles;
+        // Pitch as -180..180, so an upward tilt (345..360) is clamped near its own angle.
+        if (targetAngles.x > 180f) targetAngles.x -= 360f;
     }
 
     void LateUpdate()
@@ -105,8 +107,7 @@ public class CameraSlider : MonoBehaviour
     {
         if (Input.touchCount < 1)
         {
-            return;
-
+            // No touch: the camera still eases toward the target angles below.
         }
         else if (Input.touchCount == 1)
         {

@@ -83,9 +83,9 @@ public class ContactTargetByTarget : MonoBehaviour
         staGetTime = now;
         //获得所有checkTime时间内的碰撞
         //在用户指定检查类型的情况下
-        if (checkTag != null)
+        if (checkTag != null && checkTag.Length > 0)
         {
-            // With tags set, only matching colliders are kept; a null array keeps every collider.
+            // With tags set, only matching colliders are kept; a null or empty array keeps every collider.
             for (int i = 0; i < checkTag.Length; i++)
             {
                 if (checkTag[i] == collider.tag)

@@ -56,13 +56,13 @@ public static class GameEvent
     }
 
     /// <summary>
-    /// Restores the whole queue as it was before the last pop, not just the single event.
+    /// Puts the last popped event back at the head of the queue; events pushed since stay.
     /// </summary>
     public static void ReturnEvent()
     {
         if (lastEvents!=null)
         {
-            events = new List<Event>(lastEvents.ToArray());
+            events.Insert(0, lastEvents[0]);
             count++;
         }
     }

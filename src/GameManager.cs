@@ -306,6 +306,7 @@ public class GameManager : MonoBehaviour
         }
         if (hour >= 18 && hour < 22)
         {
+            AudioManager.instance.PlayMusic(GamePlayUIManager.instance.audioSource, "NightBGM");
             foreach (var item in houseLight)
             {
                 item.enabled = true;
@@ -313,7 +314,6 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            AudioManager.instance.PlayMusic(GamePlayUIManager.instance.audioSource, "NightBGM");
             foreach (var item in houseLight)
             {
                 item.enabled = false;

@@ -52,6 +52,6 @@ public class LoadSceneUI : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
-        asset.startIndex = index;
+        asset.startIndex = (index + 1) % asset.text.Length;
     }
 }

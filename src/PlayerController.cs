@@ -298,11 +298,11 @@ public class PlayerController : MonoBehaviour
                         Vector3 preAngle = transform.localEulerAngles;
                         // Angles under 3 degrees are left alone on that axis to keep small tilts
                         // from jittering.
-                        if (Mathf.Abs(shellAngle) < 3)
+                        if (Mathf.Abs(beAngle) < 3)
                         {
                             transform.localEulerAngles = new Vector3(Mathf.Lerp(preAngle.x, preAngle.x, Time.deltaTime), Mathf.Lerp(preAngle.y, preAngle.y + shellAngle, Time.deltaTime), preAngle.z);
                         }
-                        else if (Mathf.Abs(beAngle) < 3)
+                        else if (Mathf.Abs(shellAngle) < 3)
                         {
                             transform.localEulerAngles = new Vector3(Mathf.Lerp(preAngle.x, preAngle.x + beAngle, Time.deltaTime), Mathf.Lerp(preAngle.y, preAngle.y, Time.deltaTime), preAngle.z);
                         }

@@ -515,17 +515,17 @@ public class PlayerManager : MonoBehaviour, IDestructibleObjects
                 this.hp = maxHp;
             }
 
-            // Growth stops once local scale reaches 0.275. The scale is multiplied by the whole
-            // new bodySize, so with bodySize 1.0 then 1.01 each finished food grows roughly 1% on
-            // top of earlier growth, and camera orbit radii follow.
+            // Growth stops once local scale reaches 0.275. The scale follows bodySize, which each
+            // finished food raises by 0.01 (about 1%), and camera orbit radii follow.
             if (transform.localScale.x < 0.275f)
             {
+                float lastBodySize = bodySize;
                 this.bodySize += 0.01f;
-                this.transform.localScale *= bodySize;
+                this.transform.localScale *= bodySize / lastBodySize;
 
                 for (int i = 0; i < 3; i++)
                 {
-                    cinemachineFreeLook.m_Orbits[i].m_Radius *= bodySize;
+                    cinemachineFreeLook.m_Orbits[i].m_Radius *= bodySize / lastBodySize;
                 }
             }
 
@@ -728,8 +728,7 @@ public class PlayerManager : MonoBehaviour, IDestructibleObjects
 
     public void Restry()
     {
-        // This all-zero quaternion is not a unit rotation.
-        transform.rotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
+        transform.rotation = new Quaternion(0.0f, 0.0f, 0.0f, 1.0f);
     }
 
     public void AdsorbentSkin()

@@ -14,10 +14,10 @@ public static class RectTransformToViewport
         Vector3 max2 = camera.WorldToViewportPoint(corners[3]);
         float x = Mathf.Clamp01(min.x);
         float y = Mathf.Clamp01(min.y);
-        // Width is top-right minus top-left and height is top-right minus bottom-right, each
-        // clamped to 0..1 viewport units.
-        float width = Mathf.Clamp01(min2.x - max.x);
-        float height = Mathf.Clamp01(min2.y - max2.y);
+        // The top-right corner is clamped to 0..1 as well, so width and height cover only the
+        // part of the rect inside the view.
+        float width = Mathf.Clamp01(min2.x) - x;
+        float height = Mathf.Clamp01(min2.y) - y;
 
         Rect rect = new Rect();
         rect.x = x;

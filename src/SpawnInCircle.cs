@@ -16,8 +16,8 @@ public class SpawnInCircle : MonoBehaviour
                 Quaternion spawnRot = transform.rotation;
                 for (int i = 0; i < Amount; i++)
                 {
-                    var r = Random.Range(0, 360);
-                    var unitPos = new Vector3(Mathf.Cos((float)r), 0, Mathf.Sin((float)r));//单位圆坐标
+                    var r = Random.Range(0f, 360f) * Mathf.Deg2Rad;
+                    var unitPos = new Vector3(Mathf.Cos(r), 0, Mathf.Sin(r));//单位圆坐标
                     // The square root of the random fraction spreads spawns evenly over the disc's
                     // area instead of bunching them at the centre.
                     unitPos = spawnPos + unitPos * Mathf.Sqrt(Random.Range(0f, 1f)) * Radius;

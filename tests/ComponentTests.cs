@@ -70,21 +70,27 @@ public class ComponentTests : Play
     [Fact]
     public void AutoSizeUICameraFitsTheViewportToTheRect()
     {
-        Camera ui = null;
         float h = 10 * MathF.Tan(MathF.PI / 6), w = h * 16 / 9; // half the view at distance 10
-        Engine.Build(() =>
+        float[] Fit(float x, float y)
         {
-            ui = new GameObject("UICamera").AddComponent<Camera>();
-            var root = (RectTransform)new GameObject("UIRoot", typeof(RectTransform)).transform;
-            root.position = new Vector3(w / 2, 0, 10);  // the right half, the middle half in height
-            root.sizeDelta = new Vector2(w, h);
-            var fit = ui.gameObject.AddComponent<AutoSizeUICamera>();
-            fit.uiCamera = ui;
-            fit.uiRoot = root;
-        });
-        Engine.Step(Engine.FrameTime);
-        var r = ui.rect;
-        Assert.Equal(new[] { 0.5f, 0.25f, 0.5f, 0.5f }, new[] { r.x, r.y, r.width, r.height }.Select(v => MathF.Round(v, 3)));
+            Camera ui = null;
+            Engine.Build(() =>
+            {
+                ui = new GameObject("UICamera").AddComponent<Camera>();
+                var root = (RectTransform)new GameObject("UIRoot", typeof(RectTransform)).transform;
+                root.position = new Vector3(x, y, 10);
+                root.sizeDelta = new Vector2(w, h);
+                var fit = ui.gameObject.AddComponent<AutoSizeUICamera>();
+                fit.uiCamera = ui;
+                fit.uiRoot = root;
+            });
+            Engine.Step(Engine.FrameTime);
+            var r = ui.rect;
+            return new[] { r.x, r.y, r.width, r.height }.Select(v => MathF.Round(v, 3)).ToArray();
+        }
+        Assert.Equal(new[] { 0.5f, 0.25f, 0.5f, 0.5f }, Fit(w / 2, 0));   // the right half, the middle half in height
+        Assert.Equal(new[] { 0f, 0f, 0.25f, 0.25f }, Fit(-w, -h));        // a quarter over the bottom left corner: only what is in view
+        Assert.Equal(new[] { 0.75f, 0.75f, 0.25f, 0.25f }, Fit(w, h));    // and over the top right corner
     }
 
     [Fact]
@@ -225,6 +231,32 @@ public class ComponentTests : Play
         Assert.All(stones, s => Assert.True(s.activeInHierarchy && s.transform.position.y == 1 &&
             (s.transform.position - spawner.transform.position).magnitude <= 3.0001f));
         Assert.False(spawner.DoIt);
+
+        spawner.Amount = 1000;                                // all round the circle, not on a few hundred rays
+        spawner.DoIt = true;
+        Engine.Run(0.1f);
+        var rays = Engine.AllObjects.Where(g => g.name == "Stone(Clone)").Select(s => s.transform.position - spawner.transform.position)
+            .Select(d => MathF.Round(MathF.Atan2(d.z, d.x), 2)).Distinct().Count();
+        Assert.True(rays > 400, $"{rays} rays");
+    }
+
+    [Fact]
+    public void ContactTargetByTargetWithNoTagsKeepsEveryCollider()
+    {
+        ContactTargetByTarget head = null;
+        GameObject crumb = null;
+        Engine.Build(() =>
+        {
+            var go = new GameObject("Head");
+            go.AddComponent<SphereCollider>().isTrigger = true;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            head = go.AddComponent<ContactTargetByTarget>();   // no tags set: the array is empty
+            crumb = new GameObject("Crumb");
+            crumb.transform.position = new Vector3(0.2f, 0, 0);
+            crumb.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+        });
+        Engine.Run(1.5f);
+        Assert.Same(crumb, head.lookObject);
     }
 
     [Fact]

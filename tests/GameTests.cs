@@ -130,6 +130,8 @@ public class GameTests : GameTest
         Assert.InRange(minuteHand.localEulerAngles.z, 328, 331);
         Assert.True(Game.sunLight.enabled);
         Assert.Equal(Game.sunSkybox, RenderSettings.skybox.GetTexture("_Tex"));
+        var music = GamePlayUIManager.instance.audioSource;
+        Assert.Null(music.clip);                              // no night music by day
 
         Game.hour = 17;
         Game.minute = 59;
@@ -139,6 +141,7 @@ public class GameTests : GameTest
         Assert.Equal(18, Game.hour);
         Assert.False(Game.sunLight.enabled);
         Assert.All(Game.houseLight, l => Assert.True(l.enabled));
+        Assert.Equal("NightBGM", music.clip.name);
         Assert.Equal(Game.nightSkybox, RenderSettings.skybox.GetTexture("_Tex"));
 
         Game.hour = 23;

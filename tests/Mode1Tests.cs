@@ -34,6 +34,14 @@ public class Mode1Tests : GameTest
         WaitFor(() => { top = Mathf.Max(top, me.position.y); return false; }, 1);
         Assert.True(top > ground + 0.01f);
         Assert.InRange(me.position.y, ground - 0.005f, ground + 0.005f);   // and back on the ground
+
+        // Set down facing the snack pack's side and pushed straight at it, the cockroach tilts up onto it.
+        var pack = Find("Snack").transform.position;
+        me.SetPositionAndRotation(new Vector3(pack.x, me.position.y, pack.z - 0.06f), Quaternion.identity);
+        Player.Wait(1.1f);                                    // the head has it in reach
+        Player.Axis("Vertical", 1);
+        Assert.True(WaitFor(() => me.eulerAngles.x is > 270 and < 350, 1));
+        Player.Axis("Vertical", 0);
     }
 
     [Fact]
