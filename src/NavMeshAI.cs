@@ -66,10 +66,10 @@ public class NavMeshAI : MonoBehaviour
     {
         if (run)
         {
-            // A finished path (remaining distance zero once no path is pending) or a stopped agent
-            // both count as waiting, so the interval timer also runs while an unreachable target
-            // has halted the agent.
-            if ((!meshAgent.pathPending && meshAgent.remainingDistance == 0) || meshAgent.isStopped)
+            // A finished path (remaining distance within the stopping distance once no path is
+            // pending) or a stopped agent both count as waiting, so the interval timer also runs
+            // while an unreachable target has halted the agent.
+            if ((!meshAgent.pathPending && meshAgent.remainingDistance <= meshAgent.stoppingDistance) || meshAgent.isStopped)
             {
                 intervalTimer += Time.deltaTime;
                 if (randomPath.use && intervalTimer >= randomIntervalTime)
@@ -117,7 +117,7 @@ public class NavMeshAI : MonoBehaviour
         intervalTimer = 0;
         CheckPathAccessibleState(destPos);
         meshAgent.SetDestination(destPos);
-        meshAgent.isStopped = false;
+        meshAgent.isStopped = !run;
 
     }
     /// <summary>
@@ -235,8 +235,7 @@ public class NavMeshAI : MonoBehaviour
         if (Physics.Raycast(dir, Vector3.down, out hit, 10))
         {
             Debug.Log(hit.collider.transform.position);
-            // Returns the pivot of the hit object, not the hit point.
-            return (hit.collider.transform.position);
+            return hit.point;
         }
         else
         {
@@ -253,10 +252,13 @@ public class NavMeshAI : MonoBehaviour
         Vector3 us = transform.position;
         Vector3 min = randomPath.staArea.position;
         Vector3 max = randomPath.endArea.position;
-        // Loops until a sample lies farther than maxDistance and is reachable; if no such point
-        // exists in the area, this never returns.
+        // Loops until a sample lies farther than maxDistance and is reachable; after 100 samples
+        // without one it stays where it is.
+        int tries = 0;
         while (true)
         {
+            if (++tries > 100)
+                return us;
 
             float x = Random.Range(min.x, max.x);
             float z = Random.Range(min.z, max.z);

@@ -75,7 +75,7 @@ public class RuleTests : GameTest
     [Fact]
     public void NavMeshAIWalksItsPathToTheEndBouncesOrPicksAtRandom()
     {
-        string Walk(int points, bool loop, bool random)
+        string Walk(int points, bool loop, bool random, float stop = 0)
         {
             NavMeshAI ai = null; NavMeshAgent agent = null;
             Engine.Build(() =>
@@ -84,6 +84,7 @@ public class RuleTests : GameTest
                 for (int i = 0; i < points; i++) path[i].transform.position = new Vector3(4 * i, 0, 0);
                 agent = new GameObject("Walker").AddComponent<NavMeshAgent>();
                 agent.speed = 1000;   // a leg a frame; intervalTime 0: the next leg the frame after
+                agent.stoppingDistance = stop;
                 agent.transform.position = new Vector3(-4, 0, 0);
                 ai = agent.gameObject.AddComponent<NavMeshAI>();
                 ai.SetFixedPath(path);
@@ -97,10 +98,33 @@ public class RuleTests : GameTest
             return s;
         }
         Assert.Equal("012222222", Walk(3, false, false));
+        Assert.Equal("012222222", Walk(3, false, false, 1));   // stops a metre short of each point
         Assert.Equal("012101210", Walk(3, true, false));
         Assert.Equal(("000000000", "000000000"), (Walk(1, false, false), Walk(1, false, true)));
         var randomWalk = Walk(3, false, true);
         Assert.True(Enumerable.Range(1, 8).All(i => randomWalk[i] != randomWalk[i - 1]), randomWalk);
+
+        NavMeshAI Roam(float area, float maxDistance)   // over one large floor, from the origin
+        {
+            NavMeshAI ai = null;
+            Engine.Build(() =>
+            {
+                new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(40, 0.1f, 40);
+                var agent = new GameObject("Roamer").AddComponent<NavMeshAgent>();
+                agent.speed = 1000;
+                ai = agent.gameObject.AddComponent<NavMeshAI>();
+                (ai.randomPath.use, ai.randomPath.maxDistance) = (true, maxDistance);
+                (ai.randomPath.staArea, ai.randomPath.endArea) = (new GameObject("A").transform, new GameObject("B").transform);
+                ai.randomPath.staArea.position = new Vector3(-area, 0, -area);
+                ai.randomPath.endArea.position = new Vector3(area, 0, area);
+            });
+            Assert.True(System.Threading.Tasks.Task.Run(() => Engine.Step(Engine.FrameTime)).Wait(5000));   // no point far enough: it stays
+            return ai;
+        }
+        var legs = Roam(10, 1).GetComponent<NavMeshAgent>();
+        var spots = Enumerable.Range(0, 5).Select(_ => { Engine.Step(Engine.FrameTime); return legs.destination; }).Distinct().ToList();
+        Assert.True(spots.Count == 5 && !spots.Contains(Vector3.zero), string.Join(" ", spots));   // the points hit, not the floor's pivot
+        Assert.Equal(Vector3.zero, Roam(0.5f, 5).GetComponent<NavMeshAgent>().destination);
     }
 
     [Fact]

@@ -109,7 +109,13 @@ namespace UnityEngine.AI
             if (!hasPath || isStopped || !updatePosition) return;
             var to = Flat(dest - transform.position);
             float step = speed * Time.deltaTime;
-            if (to.magnitude <= Math.Max(step, stoppingDistance) || to.magnitude < 1e-4f)
+            if (stoppingDistance > 0 && to.magnitude - stoppingDistance <= step)
+            {
+                // stops short by the stopping distance and keeps its path, its remaining distance about that much
+                if (to.magnitude > stoppingDistance) transform.position += to.normalized * (to.magnitude - stoppingDistance);
+                return;
+            }
+            if (to.magnitude <= step || to.magnitude < 1e-4f)
             {
                 transform.position = new Vector3(dest.x, transform.position.y, dest.z);
                 hasPath = false;
