@@ -28,7 +28,8 @@ public class Door : MonoBehaviour
     void Start()
     {
         animator = GetComponent<Animator>();
-        // The animator is frozen at start, and Update sets its speed when the state changes.
+        // The animator is frozen at start, and Update leaves playback and sets its speed when the
+        // state changes.
         animator.speed = 0;
         animator.StartPlayback();
     }
@@ -40,6 +41,7 @@ public class Door : MonoBehaviour
         if (open != lastOpen)
         {
             lastOpen = open;
+            animator.StopPlayback();
             if (open)
             {
                 animator.speed = 1;

@@ -63,8 +63,7 @@ namespace UnityEngine
                 normalizedTime = 0;
             }
             state = stateName;
-            normalized = normalizedTime;
-            playback = false;   // a played state runs again after StartPlayback froze the animator
+            normalized = normalizedTime;   // in playback mode it stays there until StopPlayback
         }
         public void CrossFade(string stateName, float duration) => Play(stateName, 0, 0);
 
