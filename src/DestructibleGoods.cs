@@ -76,7 +76,9 @@ public class DestructibleGoods : MonoBehaviour, IDestructibleObjects
         goodsState = GoodsState.Bad;
         if (damagedPre)
         {
-            Destroy(nowFBX);
+            // The goods object itself stays: it carries this script and the foods inside.
+            if (nowFBX != gameObject)
+                Destroy(nowFBX);
             nowFBX=Instantiate(damagedPre, transform.position, transform.rotation);
             nowFBX.transform.parent = transform;
         }
@@ -86,9 +88,10 @@ public class DestructibleGoods : MonoBehaviour, IDestructibleObjects
     //商品彻底地被破坏
     private void BecomeDestroy()
     {
-        // Children are detached first, so only nowFBX is destroyed.
+        // Children are detached first, so the foods stay while nowFBX and the goods are destroyed.
         transform.DetachChildren();
         Destroy(nowFBX);
+        Destroy(gameObject);
     }
 
     public void BeAttack(int attackVal)

@@ -33,9 +33,10 @@ public class Foods : MonoBehaviour
             case FoodState.BeenEaten:
                 BecomeBeenEaten();
                 // Food that starts half eaten gets eatTime = 1 and half the reward, never below 1,
-                // e.g. 5 -> 2.5 -> 2 and 1 -> 0.5 -> 1.
+                // e.g. 5 -> 2.5 -> 2 and 1 -> 0.5 -> 1; with a half-eaten model the reward stays
+                // whole here, since the finish pays half of it.
                 eatTime /= eatTime;
-                float bb_val = responseVal/2f;
+                float bb_val = beenEatenPre ? responseVal : responseVal/2f;
                 if (bb_val<1)
                 {
                     bb_val = 1f;

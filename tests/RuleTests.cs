@@ -130,7 +130,7 @@ public class RuleTests : GameTest
     [Fact]
     public void FoodsGoWholeHalfEatenFinishedAndPayTheirRewards()
     {
-        Foods apple = null, bread = null, crust = null;
+        Foods apple = null, bread = null, crust = null, crumb = null;
         Foods Food(string name, int reward, FoodState state)
         {
             var food = new GameObject(name);
@@ -146,8 +146,10 @@ public class RuleTests : GameTest
             apple.finishPre = Prefab("Core");
             bread = Food("Bread", 6, FoodState.Whole);
             crust = Food("Crust", 5, FoodState.BeenEaten);   // starts half eaten: 1 s, half the reward
+            crumb = Food("Crumb", 10, FoodState.BeenEaten);
+            crumb.beenEatenPre = Prefab("Half");
         });
-        var paid = new Dictionary<Foods, string> { [apple] = "", [bread] = "", [crust] = "" };
+        var paid = new Dictionary<Foods, string> { [apple] = "", [bread] = "", [crust] = "", [crumb] = "" };
         void Eat(float seconds)
         {
             for (float t = 0; t < seconds; t += Engine.FrameTime)
@@ -159,7 +161,7 @@ public class RuleTests : GameTest
         Eat(1.2f);
         Assert.Equal((FoodState.BeenEaten, "5 ", "Half(Clone)"), (apple.foodState, paid[apple], Children(apple.transform)));
         Assert.Equal((FoodState.BeenEaten, ""), (bread.foodState, paid[bread]));
-        Assert.Equal("2 ", paid[crust]);
+        Assert.Equal(("2 ", "5 "), (paid[crust], paid[crumb]));
         Assert.Null(GameObject.Find("Crust"));
 
         Eat(1);
@@ -182,9 +184,10 @@ public class RuleTests : GameTest
             pack.gameObject.AddComponent<FoodsPack>().food = new[] { cake };
             crate = new GameObject("Crate").AddComponent<DestructibleGoods>();
             (crate.hp, crate.goodsState) = (8, GoodsState.Bad);
+            pack.damagedPre = crate.damagedPre = Prefab("Torn");
         });
         Engine.Step(Engine.FrameTime);
-        Assert.Equal((4, GoodsState.Bad), (crate.hp, crate.goodsState));
+        Assert.Equal((4, GoodsState.Bad, "Torn(Clone)"), (crate.hp, crate.goodsState, Children(crate.transform)));
         Assert.Equal("InPackFoods", cake.tag);
 
         pack.BeAttack(4);
@@ -193,11 +196,12 @@ public class RuleTests : GameTest
         pack.BeAttack(1);
         Engine.Step(Engine.FrameTime);
         Assert.Equal(GoodsState.Bad, pack.goodsState);
-        Assert.NotNull(GameObject.Find("Pack"));
+        Assert.Equal("Cake,Torn(Clone)", Children(pack.transform));   // shown damaged
 
         pack.BeAttack(5);
         Engine.Step(Engine.FrameTime);
         Assert.Null(GameObject.Find("Pack"));
+        Assert.Equal(1, Engine.AllObjects.Count(g => g.name == "Torn(Clone)"));   // the crate's
         Assert.True(cake && cake.transform.parent == null);
         Assert.Equal("Foods", cake.tag);
         Assert.NotNull(cake.GetComponent<Rigidbody>());
