@@ -139,6 +139,7 @@ public class Mouse : MonoBehaviour, IDestructibleObjects
         if(state != State.Dead)
         {
             findPlayer = true;
+            lookPlayerVal = 1;
             hp -= attackVal;
             if (hp <= 0)
             {
@@ -180,9 +181,8 @@ public class Mouse : MonoBehaviour, IDestructibleObjects
                             meshAI.GetFarthestPath(GameManager.instance.mouseInBedRoomPath,girl.transform.position),
                     }
                 );
-                // The int Range excludes its max, so of the three escape paths the last, bedroom
-                // one is never chosen.
-                meshAI.ExecutionPath(UnityEngine.Random.Range(0, meshAI.GetFixedLength() - 1));
+                // The int Range excludes its max, so any of the three escape paths may be chosen.
+                meshAI.ExecutionPath(UnityEngine.Random.Range(0, meshAI.GetFixedLength()));
             }
             else if ((!meshAgent.pathPending && meshAgent.remainingDistance == 0f) || meshAgent.isStopped)
             {
@@ -279,7 +279,7 @@ public class Mouse : MonoBehaviour, IDestructibleObjects
                         meshAI.GetFarthestPath(GameManager.instance.mouseInBedRoomPath,girl.transform.position),
                 }
             );
-            meshAI.ExecutionPath(UnityEngine.Random.Range(0, meshAI.GetFixedLength() - 1));
+            meshAI.ExecutionPath(UnityEngine.Random.Range(0, meshAI.GetFixedLength()));
             meshAI.run = false;
         }
 

@@ -131,6 +131,7 @@ public class Spider : MonoBehaviour,IDestructibleObjects
         if (state != State.Dead)
         {
             findPlayer = true;
+            lookPlayerVal = 1f;
             hp -= attackVal;
 
             if (hp <= 0)
@@ -323,6 +324,8 @@ public class Spider : MonoBehaviour,IDestructibleObjects
                 speed = walkSpeed;
                 animator.SetFloat("Forward", Mathf.Lerp(animator.GetFloat("Forward"), 0.4f, Time.deltaTime));
             }
+            // Keeps going along its heading at that speed, seen or not.
+            rig.velocity = transform.forward * speed;
         }
 
 

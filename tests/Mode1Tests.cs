@@ -166,6 +166,15 @@ public class Mode1Tests : GameTest
         Player.Wait(3);
         Assert.NotEqual(start, mouse.transform.position);       // on its rounds
         Assert.Equal(0.2f, legs.speed);
+        var spider = Find("Spider").GetComponent<Spider>();
+        var at = spider.transform.position;
+        mouse.GetComponent<Mouse>().BeAttack(1);                // hit out of their sight, both give chase
+        spider.BeAttack(1);
+        Player.Wait(1);
+        Assert.Equal(0.4f, legs.speed);
+        Assert.True((spider.transform.position - at).magnitude > 0.1f);
+        spider.BeAttack(4);                                     // killed before it bites
+        Assert.True(WaitFor(() => legs.speed == 0.2f, 5));      // the mouse forgets
 
         CrawlTo(mouse.transform, 0.3f);
         Assert.True(WaitFor(() => Tip == "有什么东西正盯着你", 2));
