@@ -300,10 +300,9 @@ public class Man : MonoBehaviour, IHuman, IDestructibleObjects
                 }
 
                 human.SetMeshAIPath(GameManager.instance.manPath);
-                // Starts at a random patrol point; Random.Range with ints excludes the max, so the
-                // last point is never picked, and a single-point path gives Range(0, 0), which is
-                // 0.
-                human.meshAI.ExecutionPath(UnityEngine.Random.Range(0, human.meshAI.GetFixedLength() - 1));
+                // Starts at a random patrol point; Random.Range with ints excludes the max, so any
+                // point may be picked, and a single-point path gives Range(0, 1), which is 0.
+                human.meshAI.ExecutionPath(UnityEngine.Random.Range(0, human.meshAI.GetFixedLength()));
                 state = State.Normal;
                 human.lookAtIK.enabled = false;
                 human.animator.SetLayerWeight(1, 0);

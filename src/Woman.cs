@@ -272,7 +272,7 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
                     if (GameModeState.gameMode == GameMode.Revenge)
                         human.lastFindPlayer = false;
                     human.SetMeshAIPath(GameManager.instance.womanPath);
-                    human.meshAI.ExecutionPath(UnityEngine.Random.Range(0, human.meshAI.GetFixedLength() - 1));
+                    human.meshAI.ExecutionPath(UnityEngine.Random.Range(0, human.meshAI.GetFixedLength()));
                     state = State.Normal;
 
                     human.lookAtIK.enabled = false;
@@ -333,9 +333,13 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
                 //等待返回巡邏狀態
                 if (state != State.Normal)
                 {
-                    // Patrol resumes only after the OutBed animation has finished.
+                    // Patrol resumes only after the OutBed animation has finished, out of any fear.
                     if (!human.animator.GetCurrentAnimatorStateInfo(0).IsName("OutBed"))
                     {
+                        human.animator.SetBool("InFear", false);
+                        human.animator.speed = 1;
+                        human.meshAgent.baseOffset = 0;
+                        human.meshAgent.isStopped = false;
                         human.meshAI.run = true;
                         state = State.Normal;
                     }

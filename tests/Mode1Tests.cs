@@ -135,6 +135,18 @@ public class Mode1Tests : GameTest
     public void Job21_TheHouseholdSleepsAtNightAndChasesWithTheBagsWeapon()
     {
         Open(1);
+        var woman = Game.woman.GetComponent<Woman>();
+        var legs = woman.human.meshAgent;
+        legs.Warp(new Vector3(-3.4f, 0, 0.4f));                 // by the child's room
+        Player.Wait(0.1f);
+        Me.transform.position = Game.woman.transform.position + Game.woman.transform.forward * 0.4f;
+        Me.BeenFind(1);
+        Assert.True(WaitFor(() => woman.state == Woman.State.InFear, 2));   // she cowers
+        Player.Wait(1);
+        Me.Fill();                                              // the player gets away
+        Assert.True(WaitFor(() => woman.state == Woman.State.Normal, 1));
+        Assert.Equal((false, false, 0f, 1f), (legs.isStopped, woman.human.animator.GetBool("InFear"), legs.baseOffset, woman.human.animator.speed));
+
         Game.hour = 0;                                          // midnight: each walks to bed and lies down
         var household = new[] { Game.man, Game.woman, Game.girl };
         Assert.True(WaitFor(() => household.All(h => h.transform.GetChild(1).gameObject.activeSelf), 15));
