@@ -213,14 +213,14 @@ public class Human : ScriptableObject
             return;
         }
 
-        if (meshAgent.remainingDistance > 0 && !stateInfo.IsName("Move"))
+        if (meshAgent.remainingDistance > meshAgent.stoppingDistance && !stateInfo.IsName("Move"))
         {
             animator.Play("Move");
         }
 
         // Reaching the destination requires pathPending to be false, since remainingDistance is
         // not meaningful while a path is still being computed.
-        if ((!meshAgent.pathPending && meshAgent.remainingDistance == 0) || meshAgent.isStopped)
+        if ((!meshAgent.pathPending && meshAgent.remainingDistance <= meshAgent.stoppingDistance) || meshAgent.isStopped)
         {
             animator.SetFloat("Forward", Mathf.Lerp(animator.GetFloat("Forward"), 0, Time.deltaTime * 4));
 
@@ -332,7 +332,7 @@ public class Human : ScriptableObject
                 animator.SetLayerWeight(1, 0);
             }
             
-            if ((!meshAgent.pathPending && meshAgent.remainingDistance == 0) || meshAgent.isStopped)
+            if ((!meshAgent.pathPending && meshAgent.remainingDistance <= meshAgent.stoppingDistance) || meshAgent.isStopped)
             {
                 ChangeToSleepFBX();
             }

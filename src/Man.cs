@@ -116,9 +116,9 @@ public class Man : MonoBehaviour, IHuman, IDestructibleObjects
                         human.meshAI.ExecutionPath(0);
                         human.findPlayer = true;
                         human.Move();
-                        // Arrival counts as no pending path and zero remaining distance, or a
-                        // stopped agent.
-                        if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance == 0f) || human.meshAgent.isStopped)
+                        // Arrival counts as no pending path and a remaining distance within the
+                        // stopping distance, or a stopped agent.
+                        if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance <= human.meshAgent.stoppingDistance) || human.meshAgent.isStopped)
                         {
                             gameObject.SetActive(false);
                         }

@@ -184,7 +184,7 @@ public class Mouse : MonoBehaviour, IDestructibleObjects
                 // The int Range excludes its max, so any of the three escape paths may be chosen.
                 meshAI.ExecutionPath(UnityEngine.Random.Range(0, meshAI.GetFixedLength()));
             }
-            else if ((!meshAgent.pathPending && meshAgent.remainingDistance == 0f) || meshAgent.isStopped)
+            else if ((!meshAgent.pathPending && meshAgent.remainingDistance <= meshAgent.stoppingDistance) || meshAgent.isStopped)
             {
                 state = State.Normal;
                 SetMeshAIPath(rebirthPointPath);
@@ -367,12 +367,12 @@ public class Mouse : MonoBehaviour, IDestructibleObjects
             return;
         }
 
-        if (meshAgent.remainingDistance > 0 && !stateInfo.IsName("Move"))
+        if (meshAgent.remainingDistance > meshAgent.stoppingDistance && !stateInfo.IsName("Move"))
         {
             animator.Play("Move");
         }
 
-        if ((!meshAgent.pathPending && meshAgent.remainingDistance == 0f) || meshAgent.isStopped)
+        if ((!meshAgent.pathPending && meshAgent.remainingDistance <= meshAgent.stoppingDistance) || meshAgent.isStopped)
         {
             // Forward eases to 0 when idle, to 1 when running, or to 0.4 when walking; this
             // speed-dependent blend drives the locomotion animation.

@@ -108,9 +108,9 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
                 {
                     human.findPlayer = true;
                     human.Move();
-                    // Arrived when the path is computed with nothing left to walk, or the agent is
-                    // stopped.
-                    if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance == 0) || human.meshAgent.isStopped)
+                    // Arrived when the path is computed with no more than the stopping distance left
+                    // to walk, or the agent is stopped.
+                    if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance <= human.meshAgent.stoppingDistance) || human.meshAgent.isStopped)
                     {
                         gameObject.SetActive(false);
                     }
@@ -409,7 +409,7 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
         }
         else if (state == State.GoBed)
         {
-            if ((!m_NavMesh.pathPending && m_NavMesh.remainingDistance == 0) || m_NavMesh.isStopped)
+            if ((!m_NavMesh.pathPending && m_NavMesh.remainingDistance <= m_NavMesh.stoppingDistance) || m_NavMesh.isStopped)
             {
                 state = State.InBed;
                 transform.rotation = new Quaternion(0, 0, 0, 0);
@@ -464,7 +464,7 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
             {
                 // Each time a flee path ends, she picks the womanPath point farthest from the
                 // player.
-                if ((!m_NavMesh.pathPending && m_NavMesh.remainingDistance == 0) || m_NavMesh.isStopped)
+                if ((!m_NavMesh.pathPending && m_NavMesh.remainingDistance <= m_NavMesh.stoppingDistance) || m_NavMesh.isStopped)
                 {
                     human.meshAgent.isStopped = false;
                     m_NavMeshAI.SetFixedPath(new NavMeshAI.Path[] { human.meshAI.GetFarthestPath(GameManager.instance.womanPath, GameManager.instance.player.transform.position) });

@@ -147,6 +147,7 @@ public class Mode1Tests : GameTest
         Assert.True(WaitFor(() => woman.state == Woman.State.Normal, 1));
         Assert.Equal((false, false, 0f, 1f), (legs.isStopped, woman.human.animator.GetBool("InFear"), legs.baseOffset, woman.human.animator.speed));
 
+        Man.GetComponent<NavMeshAgent>().stoppingDistance = 0.2f;   // he stops short of his bed
         Game.hour = 0;                                          // midnight: each walks to bed and lies down
         var household = new[] { Game.man, Game.woman, Game.girl };
         Assert.True(WaitFor(() => household.All(h => h.transform.GetChild(1).gameObject.activeSelf), 15));
