@@ -143,6 +143,19 @@ public class Mode1Tests : GameTest
     public void Job21_TheHouseholdSleepsAtNightAndChasesWithTheBagsWeapon()
     {
         Open(1);
+        var woman = Game.woman.GetComponent<Woman>();
+        var legs = woman.human.meshAgent;
+        legs.Warp(new Vector3(-3.4f, 0, 0.4f));                 // by the child's room
+        Player.Wait(0.1f);
+        Me.transform.position = Game.woman.transform.position + Game.woman.transform.forward * 0.4f;
+        Me.BeenFind(1);
+        Assert.True(WaitFor(() => woman.state == Woman.State.InFear, 2));   // she cowers
+        Player.Wait(1);
+        Me.Fill();                                              // the player gets away
+        Assert.True(WaitFor(() => woman.state == Woman.State.Normal, 1));
+        Assert.Equal((false, false, 0f, 1f), (legs.isStopped, woman.human.animator.GetBool("InFear"), legs.baseOffset, woman.human.animator.speed));
+
+        Man.GetComponent<NavMeshAgent>().stoppingDistance = 0.2f;   // he stops short of his bed
         Game.hour = 0;                                          // midnight: each walks to bed and lies down
         var household = new[] { Game.man, Game.woman, Game.girl };
         Assert.True(WaitFor(() => household.All(h => h.transform.GetChild(1).gameObject.activeSelf), 15));
@@ -174,6 +187,15 @@ public class Mode1Tests : GameTest
         Player.Wait(3);
         Assert.NotEqual(start, mouse.transform.position);       // on its rounds
         Assert.Equal(0.2f, legs.speed);
+        var spider = Find("Spider").GetComponent<Spider>();
+        var at = spider.transform.position;
+        mouse.GetComponent<Mouse>().BeAttack(1);                // hit out of their sight, both give chase
+        spider.BeAttack(1);
+        Player.Wait(1);
+        Assert.Equal(0.4f, legs.speed);
+        Assert.True((spider.transform.position - at).magnitude > 0.1f);
+        spider.BeAttack(4);                                     // killed before it bites
+        Assert.True(WaitFor(() => legs.speed == 0.2f, 5));      // the mouse forgets
 
         CrawlTo(mouse.transform, 0.3f);
         Assert.True(WaitFor(() => Tip == "有什么东西正盯着你", 2));
