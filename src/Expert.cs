@@ -78,9 +78,9 @@ public class Expert : MonoBehaviour,IHuman,IDestructibleObjects
             {
                 human.findPlayer = true;
                 human.Move();
-                // Arrival is taken as either a finished path with zero distance left or an agent
-                // that has been stopped.
-                if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance == 0f)||human.meshAgent.isStopped)
+                // Arrival is taken as either a finished path with no more than the stopping distance
+                // left or an agent that has been stopped.
+                if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance <= human.meshAgent.stoppingDistance)||human.meshAgent.isStopped)
                 {
                     gameObject.SetActive(false);
                 }
@@ -137,7 +137,7 @@ public class Expert : MonoBehaviour,IHuman,IDestructibleObjects
             return;
         }
 
-        if ((!agent.pathPending && agent.remainingDistance == 0f) || agent.isStopped)
+        if ((!agent.pathPending && agent.remainingDistance <= agent.stoppingDistance) || agent.isStopped)
         {
             inOutHouse = false;
             outHouse = true;
@@ -176,9 +176,9 @@ public class Expert : MonoBehaviour,IHuman,IDestructibleObjects
                     human.lastFindPlayer = false;
                 }
                 human.SetMeshAIPath(GameManager.instance.expertPath[pathSelectIndex]);
-                // Random.Range with ints excludes its upper bound, so the last fixed point is
-                // never chosen as the start.
-                human.meshAI.ExecutionPath(Random.Range(0, human.meshAI.GetFixedLength() - 1));
+                // Random.Range with ints excludes its upper bound, so any fixed point may be chosen
+                // as the start.
+                human.meshAI.ExecutionPath(Random.Range(0, human.meshAI.GetFixedLength()));
                 state = State.Normal;
                 human.lookAtIK.enabled = false;             
                 human.animator.SetLayerWeight(1, 0f);

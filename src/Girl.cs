@@ -96,7 +96,7 @@ public class Girl : MonoBehaviour, IHuman, IDestructibleObjects
                 {
                     human.findPlayer = true;
                     human.Move();
-                    if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance == 0) || human.meshAgent.isStopped)
+                    if ((!human.meshAgent.pathPending && human.meshAgent.remainingDistance <= human.meshAgent.stoppingDistance) || human.meshAgent.isStopped)
                     {
                         gameObject.SetActive(false);
                     }
@@ -166,8 +166,8 @@ public class Girl : MonoBehaviour, IHuman, IDestructibleObjects
                 }
                 human.SetMeshAIPath(GameManager.instance.girlPath);
                 // Restarts the patrol at a random path index; Random.Range with ints excludes the
-                // upper bound, so the last index is never chosen.
-                human.meshAI.ExecutionPath(Random.Range(0, human.meshAI.GetFixedLength() - 1));
+                // upper bound, so any index may be chosen.
+                human.meshAI.ExecutionPath(Random.Range(0, human.meshAI.GetFixedLength()));
                 state = State.Normal;
                 human.lookAtIK.enabled = false;
                 human.animator.SetLayerWeight(1, 0);
