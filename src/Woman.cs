@@ -412,7 +412,7 @@ public class Woman : MonoBehaviour,IHuman,IDestructibleObjects
             if ((!m_NavMesh.pathPending && m_NavMesh.remainingDistance <= m_NavMesh.stoppingDistance) || m_NavMesh.isStopped)
             {
                 state = State.InBed;
-                transform.rotation = new Quaternion(0, 0, 0, 0);
+                transform.rotation = new Quaternion(0, 0, 0, 1);
                 human.meshAI.run = false;
                 human.animator.SetBool("InBed", true);
             }
